@@ -57,6 +57,43 @@ namespace DisplayTools.Tests
         }
 
         [Fact]
+        public void LanConnectWithoutUserAsksWithFormLogin()
+        {
+            var idc = new InfoDispConnection();
+            var cp = Lan("");
+            cp.LoginUser = "";
+            string asked = null;
+            // The modal login dialog runs its own message loop on this thread, so this timer
+            // ticks inside it and answers the dialog.
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
+                {
+                    if (f is FormLogin)
+                    {
+                        timer.Stop();
+                        asked = f.Text;
+                        var boxes = new List<System.Windows.Forms.TextBox>();
+                        foreach (System.Windows.Forms.Control c in f.Controls)
+                        {
+                            if (c is System.Windows.Forms.TextBox t) boxes.Add(t);
+                        }
+                        boxes[0].Text = "admin";
+                        boxes[1].Text = "display1";
+                        ((System.Windows.Forms.Button)f.AcceptButton).PerformClick();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            Assert.True(idc.Connect(cp));
+            Assert.Equal("Login", asked);
+            Assert.True(idc.IsConnect);
+            idc.ConnectionClose();
+        }
+
+        [Fact]
         public void WrongPasswordGivesPortErrorAndStaysUnconnected()
         {
             var idc = new InfoDispConnection();
