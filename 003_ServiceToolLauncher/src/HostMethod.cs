@@ -546,7 +546,7 @@ namespace ServiceToolLauncher {
                 this.IsSelectLan = false;
                 this.ComPort = port;
                 this.Baudrate = baudrate;
-                cp.SetComAsciiParameter(port, baudrate, InfoDispConnector.Data.NewLineCode.CR);
+                cp.SetComAsciiParameter(port, baudrate, InfoDispConnector.Data.NewLineCode.NEW_LINE_CR);
                 if (idc.Connect(cp) == true)
                 {
                     ret = true;
@@ -568,7 +568,7 @@ namespace ServiceToolLauncher {
                 this.SockPort = port;
                 this.LoginUser = user;
                 this.LoginPassword = pass;
-                cp.SetSockAsciiParameter(host, port, user, pass, InfoDispConnector.Data.NewLineCode.CR);
+                cp.SetSockAsciiParameter(host, port, user, pass, InfoDispConnector.Data.NewLineCode.NEW_LINE_CR);
                 if (idc.Connect(cp) == true)
                 {
                     ret = true;
