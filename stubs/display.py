@@ -103,9 +103,8 @@ def read_line(rfile):
 
 
 def send_lines(wfile, lines):
-    for i, line in enumerate(lines):
-        if i:
-            time.sleep(0.2)
+    for line in lines:
+        time.sleep(0.2)   # a display takes a moment to work out each answer line
         wfile.write(line.encode("ascii"))
         wfile.flush()
 

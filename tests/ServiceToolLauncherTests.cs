@@ -267,8 +267,10 @@ namespace DisplayTools.Tests
             Assert.Equal("File \"" + Path.Combine(BaseDir, "tools", "no_such_tool.exe") + "\" is not found.", shown);
         }
 
-        [Fact]
-        public void Exec_RelativeProgram_RunsFromTheExeFolderWithOptions()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Exec_RelativeProgram_RunsFromTheExeFolderWithOptions(bool elevate)
         {
             string script = Path.Combine(BaseDir, "stl_exec_test.sh");
             string outFile = Path.Combine(work, "out.txt");
@@ -276,7 +278,7 @@ namespace DisplayTools.Tests
             System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
             try
             {
-                RunMainForm((form, host) => Assert.True(host.Exec("stl_exec_test.sh", "hello \"" + outFile + "\"", false)));
+                RunMainForm((form, host) => Assert.True(host.Exec("stl_exec_test.sh", "hello \"" + outFile + "\"", elevate)));
                 for (int i = 0; i < 50 && !File.Exists(outFile); i++) Thread.Sleep(100);
                 Assert.Equal("hello\n", File.ReadAllText(outFile));
             }

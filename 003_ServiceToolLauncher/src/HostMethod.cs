@@ -176,6 +176,8 @@ namespace ServiceToolLauncher {
                     try {
                         if (FileUtil.RunElevated(path, strOption, null, bWaitExit) != true) {
                             MessageBox.Show("Failed to execute \"" + path + "\".", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        } else {
+                            bRet = true;
                         }
                     } catch (Exception e) {
                         MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
