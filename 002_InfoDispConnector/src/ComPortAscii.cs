@@ -256,8 +256,8 @@ namespace InfoDispConnector
                 {
                     ctrlAsciiDat.ClearRcvData();
                 }
-                // Logged before the write, as SockPortAscii does, so the wait below starts
-                // before a fast reply can reach the receive task.
+                // Logged before the write, as SockPortAscii does, so nothing delays the wait
+                // that follows the write.
                 OnMessage(Data.GetResource("COMM_DIRECTION_SEND") + cmd);
                 string tmpCmd = cmd + ((newLineType == Data.NewLineCode.NEW_LINE_CR) ? "\r" : "\r\n");
                 byte[] buffer = Encoding.ASCII.GetBytes(tmpCmd);
