@@ -10,7 +10,8 @@ series, mac, fw2_ip, fw2_mac, revision, fw (list), diag (list of codes), temps (
 0.5 steps), fans (list of 0 off / 1 on / 2 error), fan_control, fan_speed, fan_sensors (list of
 [temp, diff]), hours_on, hours_total (half hours), input, resolution [h, v], timing
 [status, hfreq, vfreq], power, power_save, hw_type, fpga, fail_query (messages starting with this
-text get no answer).
+text get no answer), miss_every_other (list; a message starting with one of these goes unanswered
+every other time, the first time included).
 
 Search datagrams: the layout stated in 001's SearchRespData (command 0x02 in, 0x82 reply out).
 """
@@ -122,6 +123,11 @@ def binary_reply(cfg, frame):
     fail = cfg.get("fail_query")
     if fail and msg.startswith(fail.upper()):
         return None
+    for text in cfg.get("miss_every_other", []):
+        if msg.startswith(text.upper()):
+            cfg["_missed_" + text] = not cfg.get("_missed_" + text, False)
+            if cfg["_missed_" + text]:
+                return None
     kind = chr(frame[4])
     if kind == "A":
         answer = _command(cfg, msg)

@@ -24,7 +24,8 @@ namespace DisplayTools.Tests
     /// <summary>
     /// GetInfoDisp: each job through MainForm's own handlers on a UI thread of its own, then the
     /// rules the jobs rest on. LAN and serial jobs need the display stand-ins (stubs/netns.sh exec:
-    /// DISP1_IP, DISP2_IP, /dev/ttyUSB0 linked to display 1, display 2 set to fail a query).
+    /// DISP1_IP, DISP2_IP, /dev/ttyUSB0 linked to display 1, display 2 set to fail a query,
+    /// display 1 set to miss every other HW type and FPGA answer).
     /// </summary>
     public class GetInfoDispTests : IDisposable
     {
@@ -286,6 +287,7 @@ namespace DisplayTools.Tests
         public void SerialGet_AddsTheDisplayRow()
         {
             ListViewItem row = null;
+            File.WriteAllText(LogPath, "");
             List<string> boxes = WithForm(form =>
             {
                 UseSerial(form, 1);
@@ -299,6 +301,8 @@ namespace DisplayTools.Tests
             Assert.Equal("/dev/ttyUSB0", data.ComPort.PortName);
             Assert.Equal(new[] { "F1.01", "F2.02", "F3.03", "F4.04" }, new[] { data.Fw1Version, data.Fw2Version, data.Fw3Version, data.Fw4Version });
             Assert.Contains("FPGA board setting     : WITH FPGA(Exist FPGA board)", data.ToString());
+            Assert.Equal("Error(2) : HW TYPE,Error(2) : Check FPGA",
+                string.Join(",", ReadLog().Split('\n').Where(l => l.StartsWith("Error(")).Select(l => l.Trim())));
         }
 
         [Theory]

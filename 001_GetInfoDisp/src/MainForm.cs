@@ -2312,11 +2312,11 @@ namespace GetInfoDisp
                             }
                             Thread.Sleep(100);
                         }
+                    }
 
-                        if (!isGetInfoSuccess)
-                        {
-                            throw new Exception("Cannot get HW TYPE from monitor.");
-                        }
+                    if (!isGetInfoSuccess)
+                    {
+                        throw new Exception("Cannot get HW TYPE from monitor.");
                     }
 
                     isGetInfoSuccess = false;
@@ -2346,11 +2346,11 @@ namespace GetInfoDisp
                             }
                             Thread.Sleep(100);
                         }
+                    }
 
-                        if (!isGetInfoSuccess)
-                        {
-                            throw new Exception("Cannot get FPGA exist.");
-                        }
+                    if (!isGetInfoSuccess)
+                    {
+                        throw new Exception("Cannot get FPGA exist.");
                     }
 
                     Console.WriteLine("Finished getting information via COM port.");
@@ -3411,11 +3411,11 @@ namespace GetInfoDisp
                                     }
                                     Thread.Sleep(100);
                                 }
+                            }
 
-                                if (!isGetInfoSuccess)
-                                {
-                                    throw new Exception("Cannot get HW TYPE from monitor.");
-                                }
+                            if (!isGetInfoSuccess)
+                            {
+                                throw new Exception("Cannot get HW TYPE from monitor.");
                             }
 
                             isGetInfoSuccess = false;
@@ -3445,11 +3445,11 @@ namespace GetInfoDisp
                                     }
                                     Thread.Sleep(100);
                                 }
+                            }
 
-                                if (!isGetInfoSuccess)
-                                {
-                                    throw new Exception("Cannot get FPGA Exist.");
-                                }
+                            if (!isGetInfoSuccess)
+                            {
+                                throw new Exception("Cannot get FPGA Exist.");
                             }
 
                             Console.WriteLine("Finished getting information via Socket port. [" + item.EndPoint.Address.ToString() + "]");
@@ -3525,8 +3525,12 @@ namespace GetInfoDisp
                             SearchCmd cmd = new SearchCmd();
                             cmd.Header.Length = 112;
                             // The sequence number is shared by all interfaces and advances once
-                            // per packet built. Being a ushort, it wraps from 65535 to 0.
-                            cmd.Header.SeqNo = SeqNum++;
+                            // per packet built. Being a ushort, it wraps from 65535 to 0. The
+                            // list's lock also guards it, as the interfaces run in parallel.
+                            lock (lstDisp)
+                            {
+                                cmd.Header.SeqNo = SeqNum++;
+                            }
                             cmd.Header.Version = (byte)Version.CURRENT_VERSION;
                             cmd.Header.TickCount = (uint)Environment.TickCount;
 
@@ -3594,20 +3598,25 @@ namespace GetInfoDisp
                                                     // that answers several broadcasts, or on more than
                                                     // one interface, is listed once.
                                                     bool isNewAddress = true;
-                                                    foreach (var update in lstDisp)
+                                                    // Replies of all interfaces come in at once, so the check and the add
+                                                    // hold the list's lock together.
+                                                    lock (lstDisp)
                                                     {
-                                                        if (update.EndPoint.Address.Equals(tempDisp.EndPoint.Address))
+                                                        foreach (var update in lstDisp)
                                                         {
-                                                            isNewAddress = false;
-                                                            Console.WriteLine("Monitor [" + tempEndPoint.Address.ToString() + "] was already detected.(skip)");
-                                                            break;
+                                                            if (update.EndPoint.Address.Equals(tempDisp.EndPoint.Address))
+                                                            {
+                                                                isNewAddress = false;
+                                                                Console.WriteLine("Monitor [" + tempEndPoint.Address.ToString() + "] was already detected.(skip)");
+                                                                break;
+                                                            }
                                                         }
-                                                    }
 
-                                                    if (isNewAddress)
-                                                    {
-                                                        Console.WriteLine("Detect tartget monitor [" + tempDisp.EndPoint.Address.ToString() + "].");
-                                                        lstDisp.Add(tempDisp);
+                                                        if (isNewAddress)
+                                                        {
+                                                            Console.WriteLine("Detect tartget monitor [" + tempDisp.EndPoint.Address.ToString() + "].");
+                                                            lstDisp.Add(tempDisp);
+                                                        }
                                                     }
                                                 }
                                             }
