@@ -50,6 +50,14 @@ namespace DisplayTools.Tests
             Assert.Equal("1", ext.LastLineExt.PARAM);
             Assert.True(ext.IsDetectOK);
             Assert.False(ext.LastLineExt.SUM_ERROR);
+            // A quick reconnect after each close: the old reader's closing work must not reach
+            // the new connection.
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.True(idc.TemporaryConnectionClose());
+                Assert.True(idc.ReconnectFromTemporaryClose());
+                Assert.Equal("1", idc.SendRcvAsciiMessage("MUTE????").LastLineWithoutID);
+            }
             idc.ConnectionClose();
             Assert.False(idc.IsConnect);
             Assert.Contains("【S】: MUTE????", msgs);
@@ -62,18 +70,23 @@ namespace DisplayTools.Tests
             var idc = new InfoDispConnection();
             var cp = Lan("");
             cp.LoginUser = "";
-            string asked = null;
+            var asked = new List<string>();
+            var seen = new HashSet<System.Windows.Forms.Form>();
             // The modal login dialog runs its own message loop on this thread, so this timer
-            // ticks inside it and answers the dialog.
+            // ticks inside it and answers the dialog: Cancel the first time, then the login.
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
                 {
-                    if (f is FormLogin)
+                    if (f is FormLogin && seen.Add(f))
                     {
-                        timer.Stop();
-                        asked = f.Text;
+                        asked.Add(f.Text);
+                        if (asked.Count == 1)
+                        {
+                            ((System.Windows.Forms.Button)f.CancelButton).PerformClick();
+                            return;
+                        }
                         var boxes = new List<System.Windows.Forms.TextBox>();
                         foreach (System.Windows.Forms.Control c in f.Controls)
                         {
@@ -87,8 +100,11 @@ namespace DisplayTools.Tests
                 }
             };
             timer.Start();
+            Assert.False(idc.Connect(cp));
+            Assert.False(idc.IsConnect);
             Assert.True(idc.Connect(cp));
-            Assert.Equal("Login", asked);
+            timer.Stop();
+            Assert.Equal(new[] { "Login", "Login" }, asked);
             Assert.True(idc.IsConnect);
             idc.ConnectionClose();
         }
@@ -132,19 +148,21 @@ namespace DisplayTools.Tests
         }
 
         [Theory]
-        [InlineData(10, false)]
-        [InlineData(2, true)]
-        public void WaitLinesCountToTimeout(int waitLimit, bool timeout)
+        [InlineData(1, 10, false)]
+        [InlineData(1, 2, true)]
+        [InlineData(2, 12, false)]
+        public void WaitLinesCountToTimeout(int display, int waitLimit, bool timeout)
         {
-            // The stand-in answers a power set with two WAIT lines before OK.
+            // Stand-in 1 answers a power set with two WAIT lines before OK, stand-in 2 with eleven.
             var idc = new InfoDispConnection();
-            ConnectionParameter cp = Lan("display1");
+            ConnectionParameter cp = Lan("display" + display);
+            cp.HostName = Environment.GetEnvironmentVariable("DISP" + display + "_IP") ?? Host;
             cp.DetectTimeoutWaitCountAscii = waitLimit;
             Assert.True(idc.Connect(cp));
             AsciiRespData r = idc.SendRcvAsciiMessage("POWR0001");
             idc.ConnectionClose();
             Assert.Equal(timeout, r.IsDetectTimeout);
-            Assert.Equal(2, r.DetectWaitCnt);
+            Assert.Equal(display == 1 ? 2 : 11, r.DetectWaitCnt);
             Assert.Equal(!timeout, r.IsDetectOK);
         }
 

@@ -600,6 +600,9 @@ namespace InfoDispConnector
         {
             //intはタイムアウト時間（ミリ秒）
             AsciiRespData rstLines = new AsciiRespData();
+            // A line that came after an earlier wait timed out is dropped, and the slot opened.
+            areDataRcv.Reset();
+            mre.Set();
             bSend = true;
             // With no reply at all, a TIMEOUT resource text is parsed as a frame, but
             // IsDetectTimeout is not set on this path. The resulting line normally shows a format
@@ -683,7 +686,10 @@ namespace InfoDispConnector
 
         public AsciiRespData waitRcvData(bool bMultiLine, int tmo, int long_tmo)
         {
-            AsciiRespData rstLines = new AsciiRespData();
+            AsciiRespData rstLines = new AsciiRespData(DetectTmoWaitCnt);
+            // A line that came after an earlier wait timed out is dropped, and the slot opened.
+            areDataRcv.Reset();
+            mre.Set();
             bSend = true;
             if (bMultiLine)
             {

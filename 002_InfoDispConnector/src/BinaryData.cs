@@ -234,6 +234,9 @@ namespace InfoDispConnector
 
             //intはタイムアウト時間（ミリ秒）
             SendCmd = cmd;
+            // A packet that came after an earlier wait timed out is dropped, and the slot opened.
+            areDataRcv.Reset();
+            mre.Set();
             bSend = true;
             if (areDataRcv.WaitOne(tmo))
             {
@@ -393,10 +396,12 @@ namespace InfoDispConnector
 
                             if (bSend == true && SendCmd == m_nCmdNo)
                             {
-                                // This runs while lockObj is held. Monitor is reentrant, so the
-                                // inner Enter/Exit only nests, but the receive thread blocks here
-                                // holding the lock until the previous packet has been taken.
+                                // This runs while lockObj is held. The lock is let go while the
+                                // receive thread waits for the previous packet to be taken, as
+                                // the waiter takes the lock to read it, and then taken back.
+                                Monitor.Exit(lockObj);
                                 mre.WaitOne();
+                                Monitor.Enter(lockObj);
                                 Monitor.Enter(lockObj);
                                 _rcvBinData = rctCmd;
                                 Monitor.Exit(lockObj);

@@ -206,6 +206,12 @@ namespace InfoDispConnector
                     {
                         Console.WriteLine("Start Reconnect");
                         sp.Open();
+                        // A close made while the port was reopening stands: the port is shut again.
+                        if (ConnectState != Data.CONNECTION_STATE.CONNECTION_STATE_TEMPORARY_CLOSE)
+                        {
+                            sp.Close();
+                            return;
+                        }
                         StartReceiveTask();
                         Console.WriteLine("End Reconnect");
                         ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_CONNECTED;

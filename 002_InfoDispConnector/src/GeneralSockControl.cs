@@ -18,12 +18,11 @@ namespace InfoDispConnector
             {
                 NetworkStream ns = client.GetStream();
                 byte[] buf = new byte[1024];
-                // A single Read is assumed to hold the whole prompt; the buffer is reused, so
-                // later checks can still see earlier bytes past the new data.
-                ns.Read(buf, 0, buf.Length);
+                // A single Read is assumed to hold the whole prompt; each check decodes only the
+                // bytes of its own read.
+                int n = ns.Read(buf, 0, buf.Length);
 
-                // Decodes all 1024 bytes, including trailing zeros left from the read.
-                string _loginstr = Encoding.GetEncoding("ASCII").GetString(buf);
+                string _loginstr = Encoding.GetEncoding("ASCII").GetString(buf, 0, n);
                 if (_loginstr.Contains("Login:"))
                 {
                     byte[] _usernamebytes = Encoding.GetEncoding("ASCII").GetBytes(username + "\r\n");
@@ -33,9 +32,9 @@ namespace InfoDispConnector
                 {
                     throw new Exception("Login Incorrect");
                 }
-                ns.Read(buf, 0, buf.Length);
+                n = ns.Read(buf, 0, buf.Length);
 
-                string _passstr = Encoding.GetEncoding("ASCII").GetString(buf);
+                string _passstr = Encoding.GetEncoding("ASCII").GetString(buf, 0, n);
                 if (_passstr.Contains("Password:"))
                 {
                     byte[] _passbytes = Encoding.GetEncoding("ASCII").GetBytes(password + "\r\n");
@@ -45,12 +44,12 @@ namespace InfoDispConnector
                 {
                     throw new Exception("Login Incorrect");
                 }
-                ns.Read(buf, 0, buf.Length);
+                n = ns.Read(buf, 0, buf.Length);
 
-                string _passrespstr = Encoding.GetEncoding("ASCII").GetString(buf);
+                string _passrespstr = Encoding.GetEncoding("ASCII").GetString(buf, 0, n);
                 if (!_passrespstr.Contains("OK"))
                 {
-                    Console.WriteLine(Encoding.GetEncoding("ASCII").GetString(buf));
+                    Console.WriteLine(_passrespstr);
                     throw new Exception("Login Incorrect");
                 }
             }
@@ -84,8 +83,8 @@ namespace InfoDispConnector
                 while (ns.DataAvailable)
                 {
                     buffer = new byte[1024];
-                    ns.Read(buffer, 0, buffer.Length);
-                    strmsg += Encoding.GetEncoding("ASCII").GetString(buffer);
+                    int n = ns.Read(buffer, 0, buffer.Length);
+                    strmsg += Encoding.GetEncoding("ASCII").GetString(buffer, 0, n);
                 }
                 // Strips each space, three digits and CRLF, e.g. "Done 200\r\n" becomes "Done".
                 strmsg = Regex.Replace(strmsg, @" \d\d\d\r\n", "");

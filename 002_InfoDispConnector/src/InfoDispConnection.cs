@@ -24,6 +24,7 @@ namespace InfoDispConnector
 
         public InfoDispConnection()
         {
+            sockAscii.MessageEvent += OnMessage;
             comAscii.MessageEvent += OnMessage;
         }
 
@@ -56,13 +57,6 @@ namespace InfoDispConnector
         {
             if (param.UseSockPort)
             {
-                // Each LAN connection gets its own SockPortAscii: the closing work of an earlier
-                // connection runs after its close returns and must not touch the new one.
-                if (sockAscii.ConnectState == Data.CONNECTION_STATE.CONNECTION_STATE_NONE)
-                {
-                    sockAscii = new SockPortAscii();
-                    sockAscii.MessageEvent += OnMessage;
-                }
                 sockAscii.AsciiDetectTimeoutWaitCnt = param.DetectTimeoutWaitCountAscii;
                 if (string.IsNullOrEmpty(param.LoginUser))
                 {

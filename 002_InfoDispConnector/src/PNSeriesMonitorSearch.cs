@@ -59,7 +59,7 @@ namespace InfoDispConnector
         public void doSearch()
         {
             List<IPAddress> addrs = GetLocalIPAddress();
-            // With no usable IPv4 address neither event is raised.
+            // With no usable IPv4 address the search ends at once with nothing found.
             if (addrs.Count > 0)
             {
                 Task[] tasks = new Task[addrs.Count];
@@ -102,6 +102,10 @@ namespace InfoDispConnector
                     md = found.ToArray();
                     OnSearchEnd(true, "Search success.");
                 });
+            }
+            else
+            {
+                OnSearchEnd(false, "No Monitors Found.");
             }
         }
 

@@ -60,6 +60,10 @@ namespace InfoDispConnector
         /// </summary>
         private Task<SockReceiveTaskResult> SockReceiveTask;
         /// <summary>
+        /// ソケット受信タスクの完了時アクション
+        /// </summary>
+        private Task SockReceiveEndTask;
+        /// <summary>
         /// ソケット受信タスクキャンセルソース
         /// </summary>
         private CancellationTokenSource cancelSockReceiveSource;
@@ -149,10 +153,11 @@ namespace InfoDispConnector
             //----------------------------------
             // スレッド完了時アクション
             //----------------------------------
-            SockReceiveTask.ContinueWith((t) =>
+            SockReceiveEndTask = SockReceiveTask.ContinueWith((t) =>
             {
                 // 通信断
                 ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_NONE;
+                ctrlAsciiDat.DataReceiveEvent -= OnAsciiDataReceived;
 
                 // メッセージ
                 if (!t.Result.bResult)
@@ -289,7 +294,7 @@ namespace InfoDispConnector
                         // Login uses the socket before the reader task starts taking bytes from
                         // the same stream.
                         StartSockReceiveTask();
-                        // Each successful connect adds this handler once and ConnectionCloseAscii
+                        // Each successful connect adds this handler once and the reader's end
                         // removes it once. Unpaired adds would report every received message more
                         // than once.
                         ctrlAsciiDat.DataReceiveEvent += OnAsciiDataReceived;
@@ -382,6 +387,14 @@ namespace InfoDispConnector
                                 LastErrorMessage = exe.Message;
                                 OnMessage(String.Format("\tDETECT ERROR : {0}",exe.Message));
                             }
+                        }
+                        else
+                        {
+                            // ログイン中止: the first login's failure is the result.
+                            objSck = null;
+                            ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_NONE;
+                            error = Data.CONNECTION_ERROR_STATE.CONNECTION_ERROR_PORT;
+                            LastErrorMessage = ex.Message;
                         }
                     }
                 }
@@ -548,8 +561,8 @@ namespace InfoDispConnector
                 {
                     // キャンセル指示
                     cancelSockReceiveSource.Cancel();
-                    // 完了待ち
-                    SockReceiveTask.Wait();
+                    // 完了待ち (the reader and its closing work, so a reconnect finds them done)
+                    SockReceiveEndTask.Wait();
                     // The handler is removed only after the reader has finished, when no more
                     // bytes reach ctrlAsciiDat.
                     ctrlAsciiDat.DataReceiveEvent -= OnAsciiDataReceived;

@@ -302,7 +302,15 @@ namespace InfoDispConnector
                         Console.WriteLine("Start Reconnect");
                         sp.Open();
                         Console.WriteLine("End Reconnect");
-                        ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_CONNECTED;
+                        // A close made while the port was reopening stands: the port is shut again.
+                        if (ConnectState == Data.CONNECTION_STATE.CONNECTION_STATE_TEMPORARY_CLOSE)
+                        {
+                            ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_CONNECTED;
+                        }
+                        else
+                        {
+                            sp.Close();
+                        }
                     }
                     catch (Exception e)
                     {
@@ -333,7 +341,15 @@ namespace InfoDispConnector
                         Console.WriteLine("Start Reconnect");
                         sp.Open();
                         Console.WriteLine("End Reconnect");
-                        ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_CONNECTED;
+                        // A close made while the port was reopening stands: the port is shut again.
+                        if (ConnectState == Data.CONNECTION_STATE.CONNECTION_STATE_TEMPORARY_CLOSE)
+                        {
+                            ConnectState = Data.CONNECTION_STATE.CONNECTION_STATE_CONNECTED;
+                        }
+                        else
+                        {
+                            sp.Close();
+                        }
                     }
                     catch (Exception e)
                     {
