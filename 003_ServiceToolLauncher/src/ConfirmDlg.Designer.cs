@@ -22,6 +22,11 @@ namespace ServiceToolLauncher
 			{
 				components.Dispose();
 			}
+			if( disposing )
+			{
+				// The bitmap drawn in ConfirmDlg_Load.
+				pictBFilePath.Image?.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 

@@ -196,6 +196,7 @@ namespace ServiceToolLauncher {
                         if (bWaitExit) {        // 終了待ち指定時は終了まで待つ
                             process.WaitForExit();
                         }
+                        process?.Dispose();
                         bRet = true;
                     } catch (Exception e) {
                         MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -257,6 +258,7 @@ namespace ServiceToolLauncher {
                                     bUserJudge = cnf.AllOverWrite;  // 全ての場合は以降は再判定無しで上書きしないようにする
                                     bAllOverWrite = false;
                                 }
+                                cnf.Dispose();
                             })));
                         }
                     } else {                            // 書き込み先でファイルが存在していないなら（上書き指定はFalseだが、Trueでも構わないのだけど）
@@ -291,6 +293,7 @@ namespace ServiceToolLauncher {
                                     MessageBox.Show(strSuccessMsg);
                                 }
                             }
+                            pd.Dispose();
                         }
                     } else {
                         MessageBox.Show("Cannot find target file. - " + strSrcPath, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -362,6 +365,7 @@ namespace ServiceToolLauncher {
                                 bUserJudge = cnf.AllOverWrite;  // 全ての場合は以降は再判定無しで上書きしない
                                 bAllOverWrite = false;
                             }
+                            cnf.Dispose();
                         })));
                     }
                 } else {                            // 書き込み先でファイルが存在していないなら（上書き指定はFalseだが、Trueでも構わないのだけど）
@@ -395,6 +399,7 @@ namespace ServiceToolLauncher {
                         case DialogResult.Abort:
                             break;
                     }
+                    pd.Dispose();
                 }  catch (Exception ex) {
                     MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
