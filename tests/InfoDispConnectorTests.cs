@@ -11,7 +11,7 @@ using Xunit;
 namespace DisplayTools.Tests
 {
     /// <summary>
-    /// 002_InfoDispConnector against display stand-in 1 (stubs/display1.json), reached from the
+    /// InfoDispConnector against display stand-in 1 (stubs/display1.json), reached from the
     /// client namespace that stubs/netns.sh sets up.
     /// </summary>
     [Collection("display")]
