@@ -251,8 +251,7 @@ namespace InfoDispConnector
         /// <returns>AsciiFrame</returns>
         public static string CreateAsciiMessageEx(string id, string resp, string proc, string cmd, string param)
         {
-            AsciiExtCmdData aExCmd = new AsciiExtCmdData(id, resp, proc, cmd, param);
-            return aExCmd.getSendData();
+            return new AsciiExtCmdData(id, resp, proc, cmd, param).getSendData();
         }
     }
 
@@ -298,7 +297,7 @@ namespace InfoDispConnector
         /// <summary>
         /// 処理中受信したときのタイムアウト待ち時間（タイムアウト以上のときはタイムアウトエラー）
         /// </summary>
-        public int DetectTimeoutWaitCount { get; set; } = 10;
+        public int DetectTimeoutWaitCount { get; set; } = Data.DefaultDetectTimeoutWaitCntAscii;
         /// <summary>
         /// WAIT受信回数
         /// </summary>

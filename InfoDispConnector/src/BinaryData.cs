@@ -43,8 +43,8 @@ namespace InfoDispConnector
             if (data != null)
             {
                 //LENを追加
-                byte[] bLenDate = System.BitConverter.GetBytes((Int16)data.Length);
-                packet.InsertRange(packet.Count, bLenDate);
+                byte[] bLenData = System.BitConverter.GetBytes((Int16)data.Length);
+                packet.InsertRange(packet.Count, bLenData);
 
                 //DATAを追加
                 packet.InsertRange(packet.Count, data);
@@ -208,7 +208,7 @@ namespace InfoDispConnector
         private object lockObj = new object();
         private int m_nMaxBufSize = 4096;
 
-        private int m_nRceivingLen;
+        private int m_nReceivingLen;
         private byte m_Sum;
         private byte[] m_abLenData = new byte[2];
         private byte[] m_abData;
@@ -344,13 +344,13 @@ namespace InfoDispConnector
                         //コマンド取存
                         m_nCmdNo = bData;
                         eRcvState = E_RCV_STATE.E_RCV_LEN;
-                        m_nRceivingLen = 0;
+                        m_nReceivingLen = 0;
                         break;
 
                     case E_RCV_STATE.E_RCV_LEN:
-                        m_abLenData[m_nRceivingLen] = bData;
-                        m_nRceivingLen++;
-                        if (m_nRceivingLen == bLengthSize)
+                        m_abLenData[m_nReceivingLen] = bData;
+                        m_nReceivingLen++;
+                        if (m_nReceivingLen == bLengthSize)
                         {
                             //データ長を格納（16bit）
                             m_nDataLen = (ushort)BitConverter.ToInt16(m_abLenData, 0);
@@ -363,7 +363,7 @@ namespace InfoDispConnector
                                 // built earlier keeps its own buffer. With zero length, m_abData
                                 // still refers to the previous packet's array.
                                 m_abData = new byte[m_nDataLen];
-                                m_nRceivingLen = 0;
+                                m_nReceivingLen = 0;
                             }
                             else
                             {
@@ -375,9 +375,9 @@ namespace InfoDispConnector
 
                     case E_RCV_STATE.E_RCV_DATA:
                         //パラメータデータ取得
-                        m_abData[m_nRceivingLen] = bData;
-                        m_nRceivingLen++;
-                        if (m_nRceivingLen == m_nDataLen)
+                        m_abData[m_nReceivingLen] = bData;
+                        m_nReceivingLen++;
+                        if (m_nReceivingLen == m_nDataLen)
                         {
                             eRcvState = E_RCV_STATE.E_RCV_SUM;
                         }
@@ -388,7 +388,7 @@ namespace InfoDispConnector
                         // チェックサム値が 255 なら正常な応答であると判断する
                         if (m_Sum == 0xff)
                         {
-                            RecievedBinData rctCmd = new RecievedBinData(
+                            RecievedBinData rcvCmd = new RecievedBinData(
                                 m_nCmdNo,
                                 m_nDataLen,
                                 m_abData,
@@ -403,7 +403,7 @@ namespace InfoDispConnector
                                 mre.WaitOne();
                                 Monitor.Enter(lockObj);
                                 Monitor.Enter(lockObj);
-                                _rcvBinData = rctCmd;
+                                _rcvBinData = rcvCmd;
                                 Monitor.Exit(lockObj);
                                 mre.Reset();
                                 areDataRcv.Set();
@@ -411,7 +411,7 @@ namespace InfoDispConnector
                             else
                             {
                                 //コマンド毎処理
-                                OnDataReceived(rctCmd);
+                                OnDataReceived(rcvCmd);
                             }
                         }
 

@@ -46,7 +46,7 @@ namespace InfoDispConnector
         }
 
         public event MessageEventHandler MessageEvent
-                                   = new MessageEventHandler(delegate(string name) { });
+                                   = new MessageEventHandler(delegate(string msg) { });
         public delegate void MessageEventHandler(string Msg);
         protected virtual void OnMessage(string strMsg)
         {

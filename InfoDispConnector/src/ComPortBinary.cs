@@ -47,7 +47,7 @@ namespace InfoDispConnector
         /// Starts with an empty handler so that raising the event with no subscribers does nothing.
         /// </summary>
         public event MessageEventHandler MessageEvent
-                                   = new MessageEventHandler(delegate(string name) { });
+                                   = new MessageEventHandler(delegate(string msg) { });
         public delegate void MessageEventHandler(string Msg);
         protected virtual void OnMessage(string strMsg)
         {
@@ -399,7 +399,7 @@ namespace InfoDispConnector
             // decoded as Shift_JIS, so nDataLen must not exceed the array length.
             if(data.nCmdNo == 0xff)
             {
-                string sRsp = Encoding.GetEncoding("Shift_JIS").GetString(data.abData, 0, (int)data.nDataLen);
+                string sRsp = Encoding.GetEncoding("Shift_JIS").GetString(data.abData, 0, data.nDataLen);
                 OnMessage(sRsp);
             }
 
@@ -450,8 +450,6 @@ namespace InfoDispConnector
                 tmo = tmo == 0 ? BinaryNormalTimeOut : tmo;
                 List<byte> bins = BinaryPacketData.CreatePacketData(cmd, data);
 
-                // 通信タイミング調整のため測定する
-                DateTime dtSend = DateTime.Now; //現在の時間と日付
                 // Buffered data is cleared before the write, so a late reply to an earlier command
                 // is not taken as the reply to this one.
                 ctrlBinaryDat.ClearData();
@@ -461,7 +459,6 @@ namespace InfoDispConnector
                 // The caller is blocked until waitRcvBinData returns for this cmd or the timeout
                 // runs out.
                 recvData = ctrlBinaryDat.waitRcvBinData(cmd, tmo);
-                TimeSpan dtTmSpn = DateTime.Now - dtSend; // 所要時間
             }
             else
             {

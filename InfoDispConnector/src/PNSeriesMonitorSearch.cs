@@ -22,23 +22,23 @@ namespace InfoDispConnector
             if (SearchEndEvent != null)
                 SearchEndEvent(this, result, strMsg);
         }
-        public delegate void CanceldSearchEventHandler(object sender, string strMsg);
-        public event CanceldSearchEventHandler CanceldSearchEvent;
-        protected virtual void OnCanceldSearch(string strMsg)
+        public delegate void CancelledSearchEventHandler(object sender, string strMsg);
+        public event CancelledSearchEventHandler CancelledSearchEvent;
+        protected virtual void OnCancelledSearch(string strMsg)
         {
-            if (CanceldSearchEvent != null)
-                CanceldSearchEvent(this, strMsg);
+            if (CancelledSearchEvent != null)
+                CancelledSearchEvent(this, strMsg);
         }
         #endregion
         private const int port = 5006;
-        private string _strSeriedId = "";
-        private MonitorData[] md;
+        private string _strSeriesId = "";
+        private MonitorData[] monitors;
         private byte _bDataVer;
         private bool _bSupOpt;
-        private CancellationTokenSource cancelSearchTaskSouce;
+        private CancellationTokenSource cancelSearchTaskSource;
         public MonitorData[] MonitorList
         {
-            get { return md;}
+            get { return monitors;}
         }
         //Search Condition
         public byte SearchConditionDataVer
@@ -48,8 +48,8 @@ namespace InfoDispConnector
         }
         public string SearchConditionSeriesId
         {
-            get { return  _strSeriedId; }
-            set { _strSeriedId = value; }
+            get { return  _strSeriesId; }
+            set { _strSeriesId = value; }
         }
         public bool SearchConditionSupportOpt
         {
@@ -63,13 +63,12 @@ namespace InfoDispConnector
             if (addrs.Count > 0)
             {
                 Task[] tasks = new Task[addrs.Count];
-                cancelSearchTaskSouce = new CancellationTokenSource();
+                cancelSearchTaskSource = new CancellationTokenSource();
                 for (int i = 0; i < addrs.Count; i++)
                 {
                     // The token only prevents tasks that have not started yet. executeSearch never
                     // checks it, so a running probe completes its 5 s.
-                    Task<SearchTaskResult> t =  Task<SearchTaskResult>.Factory.StartNew(executeSearch, addrs[i],cancelSearchTaskSouce.Token);
-                    tasks[i] = t;
+                    tasks[i] = Task<SearchTaskResult>.Factory.StartNew(executeSearch, addrs[i],cancelSearchTaskSource.Token);
                 }
                 // Handlers run from this continuation, which may be a thread-pool thread. Windows
                 // Forms handlers must marshal to the UI thread themselves.
@@ -83,7 +82,7 @@ namespace InfoDispConnector
                     {
                         if (t.IsCanceled == true)
                         {
-                            OnCanceldSearch("Search is canseld.");
+                            OnCancelledSearch("Search is canseld.");
                             return;
                         }
                         else if (t.Result.bResult == true)
@@ -97,9 +96,9 @@ namespace InfoDispConnector
                         OnSearchEnd(false,"No Monitors Found.");
                         return;
                     }
-                    // md is replaced only on success. After a cancel or an empty search,
+                    // monitors is replaced only on success. After a cancel or an empty search,
                     // MonitorList still returns the previous result, or null.
-                    md = found.ToArray();
+                    monitors = found.ToArray();
                     OnSearchEnd(true, "Search success.");
                 });
             }
@@ -111,9 +110,9 @@ namespace InfoDispConnector
 
         public void cancelSearch()
         {
-            if (cancelSearchTaskSouce != null)
+            if (cancelSearchTaskSource != null)
             {
-                cancelSearchTaskSouce.Cancel();
+                cancelSearchTaskSource.Cancel();
             }
         }
 
@@ -161,7 +160,7 @@ namespace InfoDispConnector
                 // leaves through that adapter and replies come back to this socket. A bind failure
                 // makes this task return bResult false.
                 u = new UdpClient(ep);
-                IPEndPoint remoteEP = new IPEndPoint(IPAddress.Broadcast, 5006);
+                IPEndPoint remoteEP = new IPEndPoint(IPAddress.Broadcast, port);
                 Trace.WriteLine("Send Broadcast packet to local address " + addr.ToString() + ".");
                 u.Send(sndData, sndData.Length, remoteEP);
                 Stopwatch stopWtch = new Stopwatch();
@@ -249,7 +248,7 @@ namespace InfoDispConnector
                                 // A non-empty series id must be a case-insensitive prefix of the
                                 // reported series. An empty one disables the series filter. Both
                                 // branches then apply the same option-support filter.
-                                if (_strSeriedId.Length > 0 && m.SeriesId.StartsWith(_strSeriedId, StringComparison.OrdinalIgnoreCase))
+                                if (_strSeriesId.Length > 0 && m.SeriesId.StartsWith(_strSeriesId, StringComparison.OrdinalIgnoreCase))
                                 {
                                     if (_bSupOpt)
                                     {
@@ -261,7 +260,7 @@ namespace InfoDispConnector
                                         result.AddMonitorData(m);
                                     }
                                 }
-                                else if (_strSeriedId.Length == 0)
+                                else if (_strSeriesId.Length == 0)
                                 {
                                     if (_bSupOpt)
                                     {

@@ -208,8 +208,7 @@ namespace InfoDispConnector
                             // DataAvailable is checked first so ReadByte never blocks here; a
                             // blocking read would keep the loop from seeing the cancel request.
                             // Bytes go to ctrlAsciiDat one at a time, in arrival order.
-                            int rcvData = ns.ReadByte();
-                            ctrlAsciiDat.AddRcvData( (byte)rcvData );
+                            ctrlAsciiDat.AddRcvData( (byte)ns.ReadByte() );
                         }
                         else
                         {
@@ -779,10 +778,9 @@ namespace InfoDispConnector
             //----------------------
             // 拡張コマンドを作成する
             //----------------------
-            AsciiExtCmdData etdDat = new AsciiExtCmdData(id, resp, proc, cmd, param);
             // The five fields are combined by AsciiExtCmdData into one line, which is sent like
             // any other extended command.
-            return SendAsciiMessageEx(etdDat.getSendData());
+            return SendAsciiMessageEx(new AsciiExtCmdData(id, resp, proc, cmd, param).getSendData());
         }
 
         /// <summary>
