@@ -232,12 +232,12 @@ namespace GetInfoDisp
         /// is hex text, two digits per character: "4142" becomes "AB". The payload is expected to
         /// hold an even number of hex digits. Pairs that are not valid hex are skipped silently and
         /// do not fail the call. Any non-empty payload counts as success, even if every pair was
-        /// skipped and MN stays empty.
+        /// skipped and modelName stays empty.
         /// </summary>
-        private bool GetModelName(SerialPort sp, NetworkStream ns, NECBinaryDestination MonitorID, out string MN)
+        private bool GetModelName(SerialPort sp, NetworkStream ns, NECBinaryDestination MonitorID, out string modelName)
         {
             bool isRtn = false;
-            MN = string.Empty;
+            modelName = string.Empty;
 
             if ((sp != null) || (ns != null))
             {
@@ -256,7 +256,7 @@ namespace GetInfoDisp
                                              System.Globalization.NumberStyles.HexNumber,
                                              null, out value))
                             {
-                                MN += ((char)value).ToString();
+                                modelName += ((char)value).ToString();
                             }
                         }
                         isRtn = true;
@@ -271,10 +271,10 @@ namespace GetInfoDisp
         /// Same hex-pairs-to-text decoding as the model name, with the "C216"/"C316" pair. Success
         /// only requires a non-empty payload.
         /// </summary>
-        private bool GetSerialNumber(SerialPort sp, NetworkStream ns, NECBinaryDestination MonitorID, out string SN)
+        private bool GetSerialNumber(SerialPort sp, NetworkStream ns, NECBinaryDestination MonitorID, out string serialNumber)
         {
             bool isRtn = false;
-            SN = string.Empty;
+            serialNumber = string.Empty;
 
             if ((sp != null) || (ns != null))
             {
@@ -293,7 +293,7 @@ namespace GetInfoDisp
                                              System.Globalization.NumberStyles.HexNumber,
                                              null, out value))
                             {
-                                SN += ((char)value).ToString();
+                                serialNumber += ((char)value).ToString();
                             }
                         }
                         isRtn = true;
@@ -1118,12 +1118,12 @@ namespace GetInfoDisp
                     string dataRep = necCmd.DecodeCommandRsp(rcvData, MonitorID, "CB00002600");
                     if ((!string.IsNullOrEmpty(dataRep)) && (dataRep.Length == 2))
                     {
-                        byte sRes = 0xFF;
+                        byte value = 0xFF;
                         if (byte.TryParse(dataRep,
                                           System.Globalization.NumberStyles.HexNumber,
-                                          null, out sRes))
+                                          null, out value))
                         {
-                            if (sRes != 0xFF)
+                            if (value != 0xFF)
                             {
                                 IsFPGA = true;
                             }
@@ -1223,7 +1223,7 @@ namespace GetInfoDisp
                     // Get Model Name
                     isGetInfoSuccess = false;
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
-                    bw.ReportProgress((int)1, "Model Name");
+                    bw.ReportProgress(1, "Model Name");
                     Console.WriteLine("Start : Model Name");
                     // Retry pattern used by every step below: up to CmdTryCnt attempts, with
                     // WaitTimeAtRetry100ms × 100 ms between them. Cancellation is checked every
@@ -1287,7 +1287,7 @@ namespace GetInfoDisp
 
                     // Get Serial Number
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Serial Number");
+                    bw.ReportProgress(1, "Serial Number");
                     Console.WriteLine("Start : Serial Number");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1328,15 +1328,15 @@ namespace GetInfoDisp
 
                     // Get MAC Address
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "MAC Address");
+                    bw.ReportProgress(1, "MAC Address");
                     Console.WriteLine("Start : MAC Address");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
                     {
-                        string ip = string.Empty;
-                        if (GetMacAddress(sp, null, data.MonitorID, out ip))
+                        string macAddress = string.Empty;
+                        if (GetMacAddress(sp, null, data.MonitorID, out macAddress))
                         {
-                            data.MacAddress = ip;
+                            data.MacAddress = macAddress;
                             isGetInfoSuccess = true;
                             Console.WriteLine("Success : MAC Address");
                             break;
@@ -1369,7 +1369,7 @@ namespace GetInfoDisp
 
                     // Get Revision
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Revision");
+                    bw.ReportProgress(1, "Revision");
                     Console.WriteLine("Start : Revision");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1417,7 +1417,7 @@ namespace GetInfoDisp
                         // case-sensitively, get FW versions. Other models skip this step, and
                         // their Fw fields keep whatever they held.
                         isGetInfoSuccess = false;
-                        bw.ReportProgress((int)1, "FW Version");
+                        bw.ReportProgress(1, "FW Version");
                         Console.WriteLine("Start : FW Version");
                         retryCnt = Properties.Settings.Default.CmdTryCnt;
                         while (retryCnt > 0)
@@ -1495,7 +1495,7 @@ namespace GetInfoDisp
 
                     // Get Status
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Status");
+                    bw.ReportProgress(1, "Status");
                     Console.WriteLine("Start : Status");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1545,7 +1545,7 @@ namespace GetInfoDisp
                         tempId <= (int)TempSelect.MAX; ++tempId)
                     {
                         isGetInfoSuccess = false;
-                        bw.ReportProgress((int)1, "Current Temperature " + tempId.ToString());
+                        bw.ReportProgress(1, "Current Temperature " + tempId.ToString());
                         Console.WriteLine("Start : Current Temperature " + tempId.ToString());
                         retryCnt = Properties.Settings.Default.CmdTryCnt;
                         while (retryCnt > 0)
@@ -1593,7 +1593,7 @@ namespace GetInfoDisp
                     for (int fanId = (int)FanSelect.MIN; fanId <= (int)FanSelect.MAX; ++fanId)
                     {
                         isGetInfoSuccess = false;
-                        bw.ReportProgress((int)1, "Fan Status " + fanId.ToString());
+                        bw.ReportProgress(1, "Fan Status " + fanId.ToString());
                         Console.WriteLine("Start : Fan Status " + fanId.ToString());
                         retryCnt = Properties.Settings.Default.CmdTryCnt;
                         while (retryCnt > 0)
@@ -1635,7 +1635,7 @@ namespace GetInfoDisp
 
                     // Get Fan Control Setting
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Setting");
+                    bw.ReportProgress(1, "Fan Control Setting");
                     Console.WriteLine("Start : Fan Control Setting");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1676,7 +1676,7 @@ namespace GetInfoDisp
 
                     // Get Fan Speed
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Speed");
+                    bw.ReportProgress(1, "Fan Speed");
                     Console.WriteLine("Start : Fan Speed");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1717,7 +1717,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor1
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor1");
+                    bw.ReportProgress(1, "Fan Control Sensor1");
                     Console.WriteLine("Start : Fan Control Sensor1");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1758,7 +1758,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor1 (diff)
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor1(diff)");
+                    bw.ReportProgress(1, "Fan Control Sensor1(diff)");
                     Console.WriteLine("Start : Fan Control Sensor1(diff)");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1799,7 +1799,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor2
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor2");
+                    bw.ReportProgress(1, "Fan Control Sensor2");
                     Console.WriteLine("Start : Fan Control Sensor2");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1840,7 +1840,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor2 (diff)
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor2(diff)");
+                    bw.ReportProgress(1, "Fan Control Sensor2(diff)");
                     Console.WriteLine("Start : Fan Control Sensor2(diff)");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1881,7 +1881,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor3
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor3");
+                    bw.ReportProgress(1, "Fan Control Sensor3");
                     Console.WriteLine("Start : Fan Control Sensor3");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1922,7 +1922,7 @@ namespace GetInfoDisp
 
                     // Fan Control Sensor3 (diff)
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Fan Control Sensor3(diff)");
+                    bw.ReportProgress(1, "Fan Control Sensor3(diff)");
                     Console.WriteLine("Start : Fan Control Sensor3(diff)");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -1963,7 +1963,7 @@ namespace GetInfoDisp
 
                     // Get Hours-Running On
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Hours-Running On");
+                    bw.ReportProgress(1, "Hours-Running On");
                     Console.WriteLine("Start : Hours-Running On");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2004,7 +2004,7 @@ namespace GetInfoDisp
 
                     // Get Hours-Running Total
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Hours-Running Total");
+                    bw.ReportProgress(1, "Hours-Running Total");
                     Console.WriteLine("Start : Hours-Running Total");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2045,7 +2045,7 @@ namespace GetInfoDisp
 
                     // Get input source
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Input Source");
+                    bw.ReportProgress(1, "Input Source");
                     Console.WriteLine("Start : Input Source");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2086,7 +2086,7 @@ namespace GetInfoDisp
 
                     // Get Timing Report
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Timing Report");
+                    bw.ReportProgress(1, "Timing Report");
                     Console.WriteLine("Start : Timing Report");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2127,7 +2127,7 @@ namespace GetInfoDisp
 
                     // Get Resolution(H)
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "H Resolution");
+                    bw.ReportProgress(1, "H Resolution");
                     Console.WriteLine("Start : H Resolution");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2168,7 +2168,7 @@ namespace GetInfoDisp
 
                     // Get Resolution(V)
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "V Resolution");
+                    bw.ReportProgress(1, "V Resolution");
                     Console.WriteLine("Start : V Resolution");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2209,7 +2209,7 @@ namespace GetInfoDisp
 
                     // Get Power Status
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Power Status");
+                    bw.ReportProgress(1, "Power Status");
                     Console.WriteLine("Start : Power Status");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2250,7 +2250,7 @@ namespace GetInfoDisp
 
                     // Get Power Save Mode
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Power Save Mode");
+                    bw.ReportProgress(1, "Power Save Mode");
                     Console.WriteLine("Start : Power Save Mode");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2286,7 +2286,7 @@ namespace GetInfoDisp
                     // Hardware type and FPGA presence are read by two separate commands, and both
                     // results are stored.
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "HW TYPE");
+                    bw.ReportProgress(1, "HW TYPE");
                     Console.WriteLine("Start : HW TYPE");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2320,7 +2320,7 @@ namespace GetInfoDisp
                     }
 
                     isGetInfoSuccess = false;
-                    bw.ReportProgress((int)1, "Check FPGA");
+                    bw.ReportProgress(1, "Check FPGA");
                     Console.WriteLine("Start : Check FPGA");
                     retryCnt = Properties.Settings.Default.CmdTryCnt;
                     while (retryCnt > 0)
@@ -2497,7 +2497,7 @@ namespace GetInfoDisp
                             // The LAN path reads the Monitor ID first because every later command
                             // is addressed with it. It does not query model name, MAC address,
                             // revision or FW versions.
-                            bw.ReportProgress((int)1, "Monitor ID [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Monitor ID [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
                             {
@@ -2541,7 +2541,7 @@ namespace GetInfoDisp
                             // Get Serial Number
                             isGetInfoSuccess = false;
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
-                            bw.ReportProgress((int)1, "Serial Number [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Serial Number [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Serial Number [" + item.EndPoint.Address.ToString() + "]");
                             while (retryCnt > 0)
                             {
@@ -2581,7 +2581,7 @@ namespace GetInfoDisp
 
                             // Get Status
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Status [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Status [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Status [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2631,7 +2631,7 @@ namespace GetInfoDisp
                                 tempId <= (int)TempSelect.MAX; ++tempId)
                             {
                                 isGetInfoSuccess = false;
-                                bw.ReportProgress((int)1, "Current Temperature " + tempId.ToString() + " [" + item.EndPoint.Address.ToString() + "]");
+                                bw.ReportProgress(1, "Current Temperature " + tempId.ToString() + " [" + item.EndPoint.Address.ToString() + "]");
                                 Console.WriteLine("Start : Current Temperature " + tempId.ToString() + " [" + item.EndPoint.Address.ToString() + "]");
                                 retryCnt = Properties.Settings.Default.CmdTryCnt;
                                 while (retryCnt > 0)
@@ -2678,7 +2678,7 @@ namespace GetInfoDisp
                             for (int fanId = (int)FanSelect.MIN; fanId <= (int)FanSelect.MAX; ++fanId)
                             {
                                 isGetInfoSuccess = false;
-                                bw.ReportProgress((int)1, "Fan" + fanId.ToString() + " Status  [" + item.EndPoint.Address.ToString() + "]");
+                                bw.ReportProgress(1, "Fan" + fanId.ToString() + " Status  [" + item.EndPoint.Address.ToString() + "]");
                                 Console.WriteLine("Start : Fan" + fanId.ToString() + " Status [" + item.EndPoint.Address.ToString() + "]");
                                 retryCnt = Properties.Settings.Default.CmdTryCnt;
                                 while (retryCnt > 0)
@@ -2721,7 +2721,7 @@ namespace GetInfoDisp
 
                             // Get Fan Control Setting
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Setting [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Setting [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Setting [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2763,7 +2763,7 @@ namespace GetInfoDisp
 
                             // Get Fan Speed
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Speed [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Speed [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Speed Setting [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2805,7 +2805,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor1
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor1 [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor1 [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor1 [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2847,7 +2847,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor1(diff)
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor1(diff) [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor1(diff) [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor1(diff) [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2889,7 +2889,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor2
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor2 [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor2 [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor2 [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2931,7 +2931,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor2(diff)
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor2(diff) [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor2(diff) [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor2(diff) [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -2973,7 +2973,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor3
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor3 [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor3 [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor3 [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3015,7 +3015,7 @@ namespace GetInfoDisp
 
                             // Fan Control Sensor3(diff)
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Fan Control Sensor3(diff) [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Fan Control Sensor3(diff) [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Fan Control Sensor3(diff) [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3057,7 +3057,7 @@ namespace GetInfoDisp
 
                             // Hours-Running On
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Hours-Running On [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Hours-Running On [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Hours-Running On [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3098,7 +3098,7 @@ namespace GetInfoDisp
 
                             // Hours-Running Total
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Hours-Running Total [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Hours-Running Total [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Hours-Running Total [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3139,7 +3139,7 @@ namespace GetInfoDisp
 
                             // Get input source
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Input Source [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Input Source [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Input Source [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3181,7 +3181,7 @@ namespace GetInfoDisp
 
                             // Timing Report
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Timing Report [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Timing Report [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Timing Report [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3223,7 +3223,7 @@ namespace GetInfoDisp
 
                             // Get Resolution(H)
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "H Resolution [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "H Resolution [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : H Resolution [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3265,7 +3265,7 @@ namespace GetInfoDisp
 
                             // Get Resolution(V)
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "V Resolution [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "V Resolution [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : V Resolution [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3307,7 +3307,7 @@ namespace GetInfoDisp
 
                             // Get Power Status
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Power Status [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Power Status [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Power Status [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3349,7 +3349,7 @@ namespace GetInfoDisp
 
                             // Get Power Save Mode
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Power Save Mode [" + item.EndPoint.Address.ToString() + "]");
+                            bw.ReportProgress(1, "Power Save Mode [" + item.EndPoint.Address.ToString() + "]");
                             Console.WriteLine("Start : Power Save Mode [" + item.EndPoint.Address.ToString() + "]");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3384,7 +3384,7 @@ namespace GetInfoDisp
                             }
 
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "HW TYPE");
+                            bw.ReportProgress(1, "HW TYPE");
                             Console.WriteLine("Start : HW TYPE");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3419,7 +3419,7 @@ namespace GetInfoDisp
                             }
 
                             isGetInfoSuccess = false;
-                            bw.ReportProgress((int)1, "Check FPGA");
+                            bw.ReportProgress(1, "Check FPGA");
                             Console.WriteLine("Start : Check FPGA");
                             retryCnt = Properties.Settings.Default.CmdTryCnt;
                             while (retryCnt > 0)
@@ -3602,9 +3602,9 @@ namespace GetInfoDisp
                                                     // hold the list's lock together.
                                                     lock (lstDisp)
                                                     {
-                                                        foreach (var update in lstDisp)
+                                                        foreach (var detected in lstDisp)
                                                         {
-                                                            if (update.EndPoint.Address.Equals(tempDisp.EndPoint.Address))
+                                                            if (detected.EndPoint.Address.Equals(tempDisp.EndPoint.Address))
                                                             {
                                                                 isNewAddress = false;
                                                                 Console.WriteLine("Monitor [" + tempEndPoint.Address.ToString() + "] was already detected.(skip)");
@@ -3688,7 +3688,7 @@ namespace GetInfoDisp
             subItem = new ListViewItem.ListViewSubItem(item, idd.MonitorID.ToString());
             item.SubItems.Add(subItem);
 
-            string sts1 = string.Empty;
+            string stsNormal = string.Empty;
             string stsErr = string.Empty;
             string stsWar = string.Empty;
             if (idd.SelfDiagnosisStatus.Count > 0)
@@ -3716,7 +3716,7 @@ namespace GetInfoDisp
                     }
                     else
                     {
-                        sts1 = idd.GetSelfDiagnosisStatus(sts);
+                        stsNormal = idd.GetSelfDiagnosisStatus(sts);
                     }
                 }
 
@@ -3732,7 +3732,7 @@ namespace GetInfoDisp
                 }
                 else
                 {
-                    subItem = new ListViewItem.ListViewSubItem(item, sts1);
+                    subItem = new ListViewItem.ListViewSubItem(item, stsNormal);
                 }
             }
             else
@@ -3855,7 +3855,7 @@ namespace GetInfoDisp
                                     break;
                                 case DialogResult.Abort:
                                     ErrorMsgDlg emDlg = new ErrorMsgDlg("Detect error during process.");
-                                    bool clearTemp = false;
+                                    bool isListCleared = false;
                                     // On Abort, displays that succeeded are still shown, and
                                     // failed ones go to the error dialog. The table is cleared
                                     // only when at least one display succeeded, so if every
@@ -3864,10 +3864,10 @@ namespace GetInfoDisp
                                     {
                                         if (disp.Error == null)
                                         {
-                                            if (!clearTemp)
+                                            if (!isListCleared)
                                             {
                                                 ListInfoView.Items.Clear();
-                                                clearTemp = true;
+                                                isListCleared = true;
                                             }
                                             AddListViewItem(disp);
                                         }
@@ -3932,7 +3932,7 @@ namespace GetInfoDisp
             CmbBTarget.Enabled = RdBtn232C.Checked;
             if (RdBtn232C.Checked)
             {
-                BtnStart.Enabled = (CmbBx232C.Items.Count > 0) ? true : false;
+                BtnStart.Enabled = CmbBx232C.Items.Count > 0;
             }
             else
             {
@@ -4020,10 +4020,10 @@ namespace GetInfoDisp
             // The brush is created and disposed on every draw, so this handler holds no GDI
             // objects between draws.
             Brush targetBrush = new SolidBrush(e.ForeColor);
-            float tHeight = (e.Bounds.Height - e.Graphics.MeasureString(itemText, e.Font).Height) / 2;
-            float tWidth = (e.Bounds.Width - e.Graphics.MeasureString(itemText, e.Font).Width) / 2;
+            float yOffset = (e.Bounds.Height - e.Graphics.MeasureString(itemText, e.Font).Height) / 2;
+            float xOffset = (e.Bounds.Width - e.Graphics.MeasureString(itemText, e.Font).Width) / 2;
             e.Graphics.DrawString(itemText, e.Font, targetBrush,
-                e.Bounds.X + tWidth, e.Bounds.Y + tHeight);
+                e.Bounds.X + xOffset, e.Bounds.Y + yOffset);
             targetBrush.Dispose();
 
             //  Draw Focus
