@@ -439,8 +439,8 @@ namespace DisplayTools.Tests
             string a = Util.encrypt(plain), b = Util.encrypt(plain);
             Assert.DoesNotContain(plain, a);
             Assert.NotEqual(a, b);
-            Assert.Equal(plain, Util.decript(a));
-            Assert.Equal(plain, Util.decript(b));
+            Assert.Equal(plain, Util.decrypt(a));
+            Assert.Equal(plain, Util.decrypt(b));
         }
 
         [Theory]
@@ -449,7 +449,7 @@ namespace DisplayTools.Tests
         [InlineData("AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
         public void Util_Decript_ForeignValue_GivesEmpty(string stored)
         {
-            Assert.Equal("", Util.decript(stored));
+            Assert.Equal("", Util.decrypt(stored));
         }
     }
 }

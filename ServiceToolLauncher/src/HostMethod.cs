@@ -78,7 +78,7 @@ namespace ServiceToolLauncher {
                 cp.LoginUser = config.Data.username;
             }
             if(!string.IsNullOrEmpty(config.Data.password)) {
-                cp.LoginPassword = Util.decript(config.Data.password);
+                cp.LoginPassword = Util.decrypt(config.Data.password);
             }
         }
 
@@ -418,8 +418,7 @@ namespace ServiceToolLauncher {
 
         // イベント発行関数
         protected virtual void OnRequestSetTitleEvent(EventSetTitleArgs e) {
-            EventHandler<EventSetTitleArgs>? handler = RequestSetTitleEvent;
-            handler?.Invoke(this, e);
+            RequestSetTitleEvent?.Invoke(this, e);
         }
 
         public void RequestSetTitle(string title) {
@@ -456,16 +455,15 @@ namespace ServiceToolLauncher {
                 return "";
             }
 
-            string drvs = JsonSerializer.Serialize(results);
-            return drvs;
+            return JsonSerializer.Serialize(results);
         }
 
         public bool RequestEjectDrive(string drive, string strSuccessMsg) {
             bool bRet = false;
             try {
-                string devidPath = Path.GetPathRoot(drive);
-                devidPath = devidPath.Substring(0, devidPath.Length - 1);  // 最後の \ を削除
-                if (RemoveDriveTools.RemoveDrive(devidPath)) {
+                string driveName = Path.GetPathRoot(drive);
+                driveName = driveName.Substring(0, driveName.Length - 1);  // 最後の \ を削除
+                if (RemoveDriveTools.RemoveDrive(driveName)) {
                     bRet = true;
                     if(!string.IsNullOrEmpty(strSuccessMsg)) {
                         SynchronizationContext.Current.Post(_ => {
@@ -499,8 +497,7 @@ namespace ServiceToolLauncher {
 
         // イベント発行関数
         protected virtual void OnRequestChangeWindowSizeEvent(EventChangeWindowSizeArgs e) {
-            EventHandler<EventChangeWindowSizeArgs>? handler = RequestChangeWindowSizeEvent;
-            handler?.Invoke(this, e);
+            RequestChangeWindowSizeEvent?.Invoke(this, e);
         }
 
         public void RequestChangeWindowSize(int width, int height) {
@@ -514,8 +511,7 @@ namespace ServiceToolLauncher {
             page = PathUtil.GetAbsolutePath(page);
             if (File.Exists(page))
             {
-                var r = new Uri(page, UriKind.Absolute);
-                uri = r.AbsoluteUri;
+                uri = new Uri(page, UriKind.Absolute).AbsoluteUri;
             }
 
             return uri;
@@ -523,10 +519,7 @@ namespace ServiceToolLauncher {
 
         public string GetComPortList()
         {
-            string ret = string.Empty;
-
-            List<InfoDispConnector.ComPortData> ls = InfoDispConnector.ComPortData.GetPortList();
-            return JsonSerializer.Serialize(ls);
+            return JsonSerializer.Serialize(InfoDispConnector.ComPortData.GetPortList());
         }
 
         public bool OpenPort()
@@ -534,12 +527,12 @@ namespace ServiceToolLauncher {
             bool ret = false;
             if (idc.IsConnect == false)
             {
-                ((System.Windows.Forms.Control)WebView).Enabled = false;
+                WebView.Enabled = false;
                 if (idc.Connect(cp) == true)
                 {
                     ret = true;
                 }
-                ((System.Windows.Forms.Control)WebView).Enabled = true;
+                WebView.Enabled = true;
             }
 
             return ret;
@@ -568,7 +561,7 @@ namespace ServiceToolLauncher {
             bool ret = false;
             if (idc.IsConnect == false)
             {
-                ((System.Windows.Forms.Control)WebView).Enabled = false;
+                WebView.Enabled = false;
 
                 this.IsSelectLan = true;
                 this.HostName = host;
@@ -580,7 +573,7 @@ namespace ServiceToolLauncher {
                 {
                     ret = true;
                 }
-                ((System.Windows.Forms.Control)WebView).Enabled = true;
+                WebView.Enabled = true;
             }
 
             return ret;
@@ -599,12 +592,12 @@ namespace ServiceToolLauncher {
             string ret = string.Empty;
             if (idc.IsConnect == true)
             {
-                ((System.Windows.Forms.Control)WebView).Enabled = false;
+                WebView.Enabled = false;
 
                 CmdRespData data = new CmdRespData(idc.SendRcvAsciiMessage(cmd));
                 ret = JsonSerializer.Serialize(data);
 
-                ((System.Windows.Forms.Control)WebView).Enabled = true;
+                WebView.Enabled = true;
             }
 
             return ret;

@@ -31,7 +31,7 @@ namespace Utility {
         /// Reverses encrypt. A value that encrypt did not make gives an empty string, so a damaged
         /// setting only asks the user for the password again.
         /// </summary>
-        public static string decript(string text) {
+        public static string decrypt(string text) {
             try {
                 byte[] all = Convert.FromBase64String(text);
                 using (Aes aes = Aes.Create()) {
