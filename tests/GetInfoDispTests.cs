@@ -22,8 +22,8 @@ using GMainForm = GetInfoDisp.MainForm;
 namespace DisplayTools.Tests
 {
     /// <summary>
-    /// GetInfoDisp: each job through MainForm's own handlers on a UI thread of its own, then the
-    /// rules the jobs rest on. LAN and serial jobs need the display stand-ins (stubs/netns.sh exec:
+    /// GetInfoDisp: each feature through MainForm's own handlers on a UI thread of its own, then the
+    /// rules the features rest on. LAN and serial features need the display stand-ins (stubs/netns.sh exec:
     /// DISP1_IP, DISP2_IP, /dev/ttyUSB0 linked to display 1, display 2 set to fail a query,
     /// display 1 set to miss every other HW type and FPGA answer).
     /// </summary>

@@ -14,8 +14,8 @@ using Xunit;
 namespace DisplayTools.Tests
 {
     /// <summary>
-    /// ServiceToolLauncher: each job through the HostMethod that MainForm creates, called as a page
-    /// would call it, on the form's own UI thread; then the rules the jobs rest on. Commands need the
+    /// ServiceToolLauncher: each feature through the HostMethod that MainForm creates, called as a page
+    /// would call it, on the form's own UI thread; then the rules the features rest on. Commands need the
     /// display stand-in (stubs/netns.sh exec, DISP1_IP, /dev/ttyUSB0).
     /// </summary>
     public class ServiceToolLauncherTests : IDisposable
